@@ -1,0 +1,6 @@
+namespace MelvoDor.NetworkAssistant.AppStatistics
+{
+    public class GenericResponse
+    {
+    }
+}
