@@ -11,7 +11,7 @@ namespace MelvoDor.NetworkAssistant
     using System.Windows.Documents;
     using System.Windows.Media;
     using MelvoDor.NetworkAssistant.NetHelper;
-    using MelvoDor.GuiWpf.DataUI;
+    using MelvoDor.NetworkAssistant.DataUI;
     /// <summary>
     /// OnlineTestPingWindow.xaml 的交互逻辑
     /// </summary>

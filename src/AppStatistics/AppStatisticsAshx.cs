@@ -2,7 +2,6 @@ using System;
 using MelvoDor.Json;
 using MelvoDor.Ashx;
 using MelvoDor.NetworkAssistant.NetHelper;
-using MelvoDor.File;
 using Newtonsoft.Json;
 
 namespace MelvoDor.NetworkAssistant.AppStatistics
