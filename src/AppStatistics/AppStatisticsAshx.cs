@@ -127,7 +127,7 @@ namespace MelvoDor.NetworkAssistant.AppStatistics
 
         static Int32 m_AshxPostDelay = 2000;
 
-        static string m_ApplicationServer = "203.0.113.10:9101";
+        static string m_ApplicationServer = System.Configuration.ConfigurationManager.AppSettings["ApplicationServer"] ?? "203.0.113.10:9101";
 
         public static event Action<Advertisement> OnAdvertisement;
 
