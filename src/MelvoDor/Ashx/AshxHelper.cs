@@ -1,4 +1,5 @@
 using System;
+using MelvoDor.NetworkAssistant.AppStatistics;
 
 namespace MelvoDor.Ashx
 {
@@ -85,10 +86,7 @@ namespace MelvoDor.Ashx
 
         public const string NoMatch = @"AshxResponseMsg-NoMatch";
     }
-}
 
-namespace MelvoDor.Ashx
-{
     public class AshxHelperBase
     {
         /// <summary>
@@ -103,14 +101,14 @@ namespace MelvoDor.Ashx
         /// 以请求的 Method 访问 TargetUrl, 把响应正文作为文本放入 Data.
         /// 服务器返回错误状态时抛出 WebException.
         /// </summary>
-        public static MelvoDor.NetworkAssistant.AppStatistics.GenericResponse GetHttpAshxResponse(AshxRequest request)
+        public static GenericResponse GetHttpAshxResponse(AshxRequest request)
         {
             var webRequest = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(request.TargetUrl);
             webRequest.Method = request.Method == HttpMethod.HttpPost ? "POST" : "GET";
             using (var webResponse = webRequest.GetResponse())
             using (var reader = new System.IO.StreamReader(webResponse.GetResponseStream(), System.Text.Encoding.UTF8))
             {
-                return new MelvoDor.NetworkAssistant.AppStatistics.GenericResponse() { Data = reader.ReadToEnd() };
+                return new GenericResponse() { Data = reader.ReadToEnd() };
             }
         }
     }
