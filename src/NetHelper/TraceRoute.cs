@@ -62,6 +62,7 @@ namespace MelvoDor.NetworkAssistant.NetHelper
         public int PingTimeout { get; set; } = 2000;
 
         private bool m_PingFlag;
+        private Thread m_PingThread;
 
         public bool PingFlag
         {
@@ -115,24 +116,29 @@ namespace MelvoDor.NetworkAssistant.NetHelper
                 return;
             }
             m_PingFlag = true;
+            // A worker of the previous run that has not yet seen its flag cleared stops at its next
+            // check, since it is no longer m_PingThread, and the new worker waits for it first.
+            Thread previous = m_PingThread;
 
             Thread thd = new Thread(new ThreadStart(() =>
             {
                 // As a background thread it does not keep the process alive when the application
                 // exits.
                 Thread.CurrentThread.IsBackground = true;
+                previous?.Join();
 
                 m_PingInfoList.Clear();
                 OnMessage?.Invoke(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - " + "开始 Ping" + Environment.NewLine + "目标主机 - " + hostNameOrAddress);
 
-                while (m_PingFlag)
+                while (m_PingFlag && m_PingThread == Thread.CurrentThread)
                 {
-                    // Each pass sends one echo, and only the flag ends the loop, since there is no
-                    // count limit.
+                    // Each pass sends one echo, and only the flag or a newer run ends the loop,
+                    // since there is no count limit.
                     ComplexPing(hostNameOrAddress, ttl);
                 }
                 OnMessage?.Invoke(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " - " + "完成 Ping");
             }));
+            m_PingThread = thd;
             thd.Start();
         }
 
@@ -150,20 +156,24 @@ namespace MelvoDor.NetworkAssistant.NetHelper
             Ping _ping = new Ping();
             // Ping 携带数据(Buffer)
             byte[] buffer = Encoding.ASCII.GetBytes(PingData);
-            // Ping 携带选项
-            PingOptions options = new PingOptions(MaxTtl, true);
             // Ping 返回值
             PingReply reply = null;
             try
             {
+                // Ping 携带选项
+                PingOptions options = new PingOptions(MaxTtl, true);
                 reply = _ping.Send(hostNameOrAddress, PingTimeout, buffer, options);
             }
             catch (Exception exp)
             {
-                // On a send exception only OnException fires, and nothing is added to the history
-                // or to LastPingReply.
+                // When the options (a TTL of 0 or less) or the send throw, only OnException fires,
+                // and nothing is added to the history or to LastPingReply.
                 OnException?.Invoke(exp);
                 return;
+            }
+            finally
+            {
+                _ping.Dispose();
             }
 
 
@@ -349,10 +359,16 @@ namespace MelvoDor.NetworkAssistant.NetHelper
             }
             catch (Exception exp)
             {
+                // A send exception ends the trace and clears the flag for the next run. It returns
+                // null, which the calling level skips at its null check, so the hops found so far
+                // are kept.
+                m_TraceRouteFlag = false;
                 OnException?.Invoke(exp);
-                // A send exception returns null, which the calling level skips at its null check,
-                // so the hops found so far are kept.
                 return null;
+            }
+            finally
+            {
+                pingPrakSend.Dispose();
             }
 
             // 判断是否成功ping通
@@ -383,15 +399,20 @@ namespace MelvoDor.NetworkAssistant.NetHelper
 
                 // 递归下一条
                 IEnumerable<IPAddress> res = null;
-                // Recursion continues only after TtlExpired or TimedOut. Any other status returns
-                // without clearing m_TraceRouteFlag, so AsyncGetTraceRoute refuses to start again
-                // until EndAsyncGetTraceRoute is called.
+                // Recursion continues only after TtlExpired or TimedOut.
                 res = GetTraceRoute(hostNameOrAddress, ttl + 1);
                 if (res != null)
                 {
                     result.AddRange(res);
                 }
 
+            }
+            else
+            {
+                // Any other status, such as DestinationHostUnreachable, ends the trace and clears
+                // the flag for the next run.
+                m_TraceRouteFlag = false;
+                OnEcho?.Invoke(replyHops, "Ttl=" + ttl.ToString() + "  PingReply Status = " + replyHops.Status.ToString());
             }
             return result;
         }

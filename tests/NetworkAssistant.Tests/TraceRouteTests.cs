@@ -23,14 +23,28 @@ namespace NetworkAssistant.Tests
             var trace = new TraceRoute { PingDelay = 10 };
             var echoes = new BlockingCollection<string>();
             var messages = new BlockingCollection<string>();
-            trace.OnEcho += (reply, echo) => echoes.Add(echo);
+            int echoed = 0;
+            trace.OnEcho += (reply, echo) =>
+            {
+                echoes.Add(echo);
+                if (++echoed == 2)
+                {
+                    // Ended and started again before the worker checks its flag, as the scan
+                    // window's pool does from its echo handler.
+                    trace.EndAsyncComplexPing();
+                    trace.AsyncComplexPing("localhost");
+                }
+            };
             trace.OnMessage += messages.Add;
 
             trace.AsyncComplexPing("127.0.0.1");
             string echo1 = Take(echoes);
             string echo2 = Take(echoes);
-            trace.EndAsyncComplexPing();
             string start = Take(messages);
+            Assert.Contains("完成 Ping", Take(messages));
+            Assert.Contains("目标主机 - localhost", Take(messages));
+            Assert.StartsWith("1  ", Take(echoes));
+            trace.EndAsyncComplexPing();
             string finish = Take(messages);
 
             Assert.StartsWith("1  127.0.0.1  ", echo1);
@@ -74,14 +88,31 @@ namespace NetworkAssistant.Tests
         {
             // A negative timeout, as a user may type it, makes the send itself throw.
             var trace = new TraceRoute { PingDelay = 0, PingTimeout = -1 };
-            Exception raised = null;
+            var raised = new BlockingCollection<Exception>();
+            var messages = new BlockingCollection<string>();
             bool echoed = false;
-            trace.OnException += ex => raised = ex;
+            trace.OnException += raised.Add;
             trace.OnEcho += (reply, echo) => echoed = true;
+            trace.OnMessage += messages.Add;
 
             trace.ComplexPing("127.0.0.1", 32);
+            Assert.True(raised.TryTake(out _));
+            // A TTL of 0 typed in the TTL box fails the same way, not out of the worker.
+            trace.PingTimeout = 2000;
+            trace.ComplexPing("127.0.0.1", 0);
+            Assert.True(raised.TryTake(out _));
 
-            Assert.NotNull(raised);
+            // A trace whose send throws ends, and the next one starts.
+            trace.PingTimeout = -1;
+            trace.AsyncGetTraceRoute("127.0.0.1", 32);
+            Take(messages);
+            Assert.True(raised.TryTake(out _, Wait));
+            Assert.Contains("完成路由追踪", Take(messages));
+            Assert.False(trace.TraceRouteFlag);
+            trace.AsyncGetTraceRoute("127.0.0.1", 32);
+            Assert.Contains("开始路由追踪", Take(messages));
+            Assert.Contains("完成路由追踪", Take(messages));
+
             Assert.False(echoed);
             Assert.Empty(trace.PingInfoList);
             Assert.Null(trace.LastPingReply);
