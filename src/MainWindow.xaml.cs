@@ -32,6 +32,7 @@ namespace MelvoDor.NetworkAssistant
         /// worker checks it before each address.
         /// </summary>
         private bool m_ThreadRunningFlag = false;                                   // 线程运行标志
+        private Thread m_SequenceThread;                                            // 顺序模式线程
 
 
 
@@ -216,9 +217,10 @@ namespace MelvoDor.NetworkAssistant
                         if (this.cbx_PingNoLimited.IsChecked != true)
                         {
                             // The count limit applies only when unlimited ping is off. The lane
-                            // stops once its PingInfoList holds at least this many entries.
-                            int Count = int.Parse(this.tbx_PingCount.Text);
-                            if (this.m_TraceRouteList[tr.TraceRouteIndex].PingInfoList.Count >= Count)
+                            // stops once its PingInfoList holds at least this many entries, and
+                            // goes on while the count box holds no number.
+                            int Count;
+                            if (int.TryParse(this.tbx_PingCount.Text, out Count) && this.m_TraceRouteList[tr.TraceRouteIndex].PingInfoList.Count >= Count)
                             {
                                 this.m_TraceRouteList[tr.TraceRouteIndex].EndAsyncComplexPing();
                             }
@@ -584,8 +586,8 @@ namespace MelvoDor.NetworkAssistant
                 foreach (string item in address_list)
                 {
                     // Checked once per address. A stop request takes effect after the current lane
-                    // finishes.
-                    if (m_ThreadRunningFlag == false) break;
+                    // finishes, and a worker that a newer run has replaced stops too.
+                    if (m_ThreadRunningFlag == false || m_SequenceThread != Thread.CurrentThread) break;
 
                     // 过滤空白列
                     if (string.IsNullOrWhiteSpace(item)) continue;
@@ -634,10 +636,11 @@ namespace MelvoDor.NetworkAssistant
                 }
 
                 // Cleared when the list is exhausted or a stop is requested, which allows a new
-                // run.
-                m_ThreadRunningFlag = false;
+                // run. A replaced worker leaves the newer run's flag alone.
+                if (m_SequenceThread == Thread.CurrentThread) m_ThreadRunningFlag = false;
             }));
 
+            m_SequenceThread = thread;
             thread.Start();
         }
 
