@@ -269,21 +269,26 @@ namespace MelvoDor.NetworkAssistant
 
         private void SetDataToUI()
         {
-            cb_All.Content = "全部 [" + m_OnlineTestPingResultList.Count.ToString() + "]";
-            cb_Online.Content = "在线 [" + m_OnlineTestPingResultList.FindAll(n => n.Result == OnlineTestPingResult_Result.PingPass).Count.ToString() + "]";
-            cb_TimeOut.Content = "超时 [" + m_OnlineTestPingResultList.FindAll(n => n.Result == OnlineTestPingResult_Result.Timeout).Count.ToString() + "]";
+            // The worker rebuilds the list under the same lock at the start of a run.
+            lock (m_OnlineTestPingResultList)
+            {
+                cb_All.Content = "全部 [" + m_OnlineTestPingResultList.Count.ToString() + "]";
+                cb_Online.Content = "在线 [" + m_OnlineTestPingResultList.FindAll(n => n.Result == OnlineTestPingResult_Result.PingPass).Count.ToString() + "]";
+                cb_TimeOut.Content = "超时 [" + m_OnlineTestPingResultList.FindAll(n => n.Result == OnlineTestPingResult_Result.Timeout).Count.ToString() + "]";
 
-            // Click handlers may call this before the list view exists. The checkbox captions are
-            // updated first either way.
-            if (Lv_Data == null)
-                return;
+                // Click handlers may call this before the list view exists. The checkbox captions
+                // are updated first either way.
+                if (Lv_Data == null)
+                    return;
 
-            // ItemsSource is cleared before a new filtered list is assigned, so the view rebinds
-            // to the new collection.
-            Lv_Data.ItemsSource = null;
-            // Only rows that match a ticked box are shown: Online means PingPass and Timeout means
-            // Timeout. With both boxes unticked, the list is empty.
-            Lv_Data.ItemsSource = m_OnlineTestPingResultList.FindAll(n => (cb_Online.IsChecked == true && n.Result == OnlineTestPingResult_Result.PingPass) || (cb_TimeOut.IsChecked == true && n.Result == OnlineTestPingResult_Result.Timeout));
+                // ItemsSource is cleared before a new filtered list is assigned, so the view
+                // rebinds to the new collection.
+                Lv_Data.ItemsSource = null;
+                // With All ticked every row is shown. Otherwise only rows that match a ticked box
+                // are shown: Online means PingPass and Timeout means Timeout. With no box ticked,
+                // the list is empty.
+                Lv_Data.ItemsSource = m_OnlineTestPingResultList.FindAll(n => cb_All.IsChecked == true || (cb_Online.IsChecked == true && n.Result == OnlineTestPingResult_Result.PingPass) || (cb_TimeOut.IsChecked == true && n.Result == OnlineTestPingResult_Result.Timeout));
+            }
         }
 
 
@@ -336,25 +341,29 @@ namespace MelvoDor.NetworkAssistant
             string net_prefix = this.net_prefix;
 
             // The list is rebuilt from net_from to net_to inclusive. The range check in
-            // OnlineTestPing guarantees at least one entry, for example 1..254 gives 254 rows.
-            m_OnlineTestPingResultList.Clear();
-            for (int i = net_from; i <= net_to; i++)
+            // OnlineTestPing guarantees at least one entry, for example 1..254 gives 254 rows. The
+            // lock keeps SetDataToUI on the UI thread from reading it half rebuilt.
+            lock (m_OnlineTestPingResultList)
             {
-                m_OnlineTestPingResultList.Add(new OnlineTestPingResult()
+                m_OnlineTestPingResultList.Clear();
+                for (int i = net_from; i <= net_to; i++)
                 {
-                    Index = i,
-                    Token = Guid.NewGuid(),
-
-                    IPAddress = net_prefix + i.ToString(),
-                    PingSettings = new PingSettings()
+                    m_OnlineTestPingResultList.Add(new OnlineTestPingResult()
                     {
-                        PingCount = 1,
-                        PingDelay = 1000,
-                        PingTimeout = 2000,
-                        PingMaxTtl = 64,
-                        PingData = "00000000000000000000000000000000"
-                    }
-                });
+                        Index = i,
+                        Token = Guid.NewGuid(),
+
+                        IPAddress = net_prefix + i.ToString(),
+                        PingSettings = new PingSettings()
+                        {
+                            PingCount = 1,
+                            PingDelay = 1000,
+                            PingTimeout = 2000,
+                            PingMaxTtl = 64,
+                            PingData = "00000000000000000000000000000000"
+                        }
+                    });
+                }
             }
 
             // The tiles and the list view belong to the UI thread, so this block is run there
@@ -471,6 +480,17 @@ namespace MelvoDor.NetworkAssistant
             // This flag is cleared only after the loop has handed out every address. From then on,
             // the echo handler can announce completion.
             m_AsyncOnlineTestPingThread_Running = false;
+
+            // EndInvoke rethrows what the worker threw, so a failed run is shown, not taken for a
+            // finished one.
+            try
+            {
+                m_OnlineTestPingThreadDelegate.EndInvoke(result);
+            }
+            catch (Exception ex)
+            {
+                this.Dispatcher.Invoke((Action)(() => MessageBox.Show(ex.Message)));
+            }
         }
 
         private void SetPingConfig(int index)
