@@ -142,16 +142,16 @@ namespace MelvoDor.NetworkAssistant.NetHelper
         }
         public static string EthernetAddress(int Index)
         {
-            // Index must be in 0..9 or this throws IndexOutOfRangeException, and slots past the
-            // adapters found hold null.
+            // Index must be below 10 or the count of IP-enabled adapters, whichever is larger, or
+            // this throws IndexOutOfRangeException, and slots past the adapters found hold null.
             return EthernetAddressList()[Index];
         }
         public static string[] EthernetAddressList()
         {
             //获取以太网卡MAC地址
             string[] str = new string[10];
-            // i counts IP-enabled adapters and is the next free slot in the ten-element array, so
-            // an eleventh IP-enabled adapter throws IndexOutOfRangeException.
+            // i counts IP-enabled adapters and is the next free slot in the array, which starts
+            // with ten slots and grows by one for each IP-enabled adapter past the tenth.
             int i = 0;
             //获取网卡硬件地址
             ManagementClass mc = new ManagementClass("Win32_NetworkAdapterConfiguration");
@@ -160,10 +160,12 @@ namespace MelvoDor.NetworkAssistant.NetHelper
                 if ((bool)mo["IPEnabled"] == true)
                 {
                     // MAC strings are lower-cased, so "00:1A:2B" comes back as "00:1a:2b".
+                    if (i >= str.Length) Array.Resize(ref str, i + 1);
                     str[i] = mo["MacAddress"].ToString().ToLower();
                     i++;
                 }
             }
+            mc.Dispose();
             return str;
         }
 
@@ -259,6 +261,8 @@ namespace MelvoDor.NetworkAssistant.NetHelper
                     }
                 }
             }
+            moc.Dispose();
+            mc.Dispose();
             moc = null;
             mc = null;
 
@@ -291,17 +295,19 @@ namespace MelvoDor.NetworkAssistant.NetHelper
             string ipadd = "";
             try
             {
-                System.Net.WebClient n = new System.Net.WebClient();
-                n.Credentials = CredentialCache.DefaultCredentials;
-                byte[] result = n.DownloadData("http://www.net.cn/static/customercare/yourip.asp"); //从指定网站下载数据
-                // Encoding.Default on .NET Framework is the system ANSI code page, so the page is
-                // decoded with whatever code page the PC uses.
-                String str = System.Text.Encoding.Default.GetString(result);          //如果获取网站页面采用的是GB2312，则使用这句
-                int zero = 0;
-                zero = str.IndexOf("<h2>", zero);
-                int last = str.IndexOf("</h2>", zero);
-                ipadd = str.Substring(zero + 4, last - zero - 4);
-                return ipadd;
+                using (System.Net.WebClient n = new System.Net.WebClient())
+                {
+                    n.Credentials = CredentialCache.DefaultCredentials;
+                    byte[] result = n.DownloadData("http://www.net.cn/static/customercare/yourip.asp"); //从指定网站下载数据
+                    // Encoding.Default on .NET Framework is the system ANSI code page, so the page
+                    // is decoded with whatever code page the PC uses.
+                    String str = System.Text.Encoding.Default.GetString(result);          //如果获取网站页面采用的是GB2312，则使用这句
+                    int zero = 0;
+                    zero = str.IndexOf("<h2>", zero);
+                    int last = str.IndexOf("</h2>", zero);
+                    ipadd = str.Substring(zero + 4, last - zero - 4);
+                    return ipadd;
+                }
             }
             catch (System.Exception exp)
             {
@@ -322,12 +328,12 @@ namespace MelvoDor.NetworkAssistant.NetHelper
             List<NetworkAdapterInfo> ret = new List<NetworkAdapterInfo>();
             ManagementObjectSearcher query = new ManagementObjectSearcher("SELECT * FROM " + "Win32_NetworkAdapterConfiguration");
             ManagementObjectCollection queryCollection = query.Get();
-            // A record stays current only until the next Caption property is met, so properties
-            // enumerated before Caption are written into whichever record is current at that
-            // moment.
+            // Each WMI object gets its own record, so properties enumerated before Caption stay
+            // with their adapter.
             NetworkAdapterInfo tmpNetworkAdapterInfo = new NetworkAdapterInfo();
             foreach (ManagementObject mo in queryCollection)
             {
+                tmpNetworkAdapterInfo = new NetworkAdapterInfo();
                 string stringDelimiter=" | ";
                 foreach (PropertyData data in mo.Properties)
                 {
@@ -344,7 +350,6 @@ namespace MelvoDor.NetworkAssistant.NetHelper
                     switch (name)
                     {
                         case "caption":
-                            tmpNetworkAdapterInfo = new NetworkAdapterInfo();
                             tmpNetworkAdapterInfo.NetworkAdapterName = data.Value.ToString();
                             break;
                         case "ipaddress":
@@ -449,6 +454,8 @@ namespace MelvoDor.NetworkAssistant.NetHelper
                 // read.
                 ret.Add(tmpNetworkAdapterInfo);
             }
+            queryCollection.Dispose();
+            query.Dispose();
             return ret;
         }
     }
