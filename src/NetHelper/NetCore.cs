@@ -330,10 +330,9 @@ namespace MelvoDor.NetworkAssistant.NetHelper
             ManagementObjectCollection queryCollection = query.Get();
             // Each WMI object gets its own record, so properties enumerated before Caption stay
             // with their adapter.
-            NetworkAdapterInfo tmpNetworkAdapterInfo = new NetworkAdapterInfo();
             foreach (ManagementObject mo in queryCollection)
             {
-                tmpNetworkAdapterInfo = new NetworkAdapterInfo();
+                NetworkAdapterInfo tmpNetworkAdapterInfo = new NetworkAdapterInfo();
                 string stringDelimiter=" | ";
                 foreach (PropertyData data in mo.Properties)
                 {
