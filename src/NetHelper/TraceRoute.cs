@@ -342,7 +342,7 @@ namespace MelvoDor.NetworkAssistant.NetHelper
             }
 
             //C#自带Ping类初始化
-            var pingPrakSend = new Ping();
+            var pingHops = new Ping();
 
             //同时创建PingOptions类型，ping的时候设置TTL
             var pingOptionsHops = new PingOptions(ttl, true);
@@ -355,7 +355,7 @@ namespace MelvoDor.NetworkAssistant.NetHelper
 
             try
             {
-                replyHops = pingPrakSend.Send(hostNameOrAddress, PingTimeout, buffer, pingOptionsHops);
+                replyHops = pingHops.Send(hostNameOrAddress, PingTimeout, buffer, pingOptionsHops);
             }
             catch (Exception exp)
             {
@@ -368,7 +368,7 @@ namespace MelvoDor.NetworkAssistant.NetHelper
             }
             finally
             {
-                pingPrakSend.Dispose();
+                pingHops.Dispose();
             }
 
             // 判断是否成功ping通
