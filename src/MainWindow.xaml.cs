@@ -417,7 +417,7 @@ namespace MelvoDor.NetworkAssistant
             if (this.m_TraceRouteList[index].PingInfoList.Where(n => (n.Reply != null)).Count() > 0)
             {
                 // 最小时间
-                Int64 iMinlTime = this.m_TraceRouteList[index].PingInfoList.Where(n => (n.Reply != null)).Min(n => n.Reply.RoundtripTime);
+                Int64 iMinTime = this.m_TraceRouteList[index].PingInfoList.Where(n => (n.Reply != null)).Min(n => n.Reply.RoundtripTime);
 
                 // 最大时间
                 Int64 iMaxTime = this.m_TraceRouteList[index].PingInfoList.Where(n => (n.Reply != null)).Max(n => n.Reply.RoundtripTime);
@@ -426,7 +426,7 @@ namespace MelvoDor.NetworkAssistant
                 Double dAverage = this.m_TraceRouteList[index].PingInfoList.Where(n => (n.Reply != null)).Average(n => n.Reply.RoundtripTime);
 
                 // 时间
-                strInfo += "时间  最小=" + iMinlTime.ToString() + "ms,  最大=" + iMaxTime.ToString() + "ms,  平均=" + dAverage.ToString("0.000") + "ms";
+                strInfo += "时间  最小=" + iMinTime.ToString() + "ms,  最大=" + iMaxTime.ToString() + "ms,  平均=" + dAverage.ToString("0.000") + "ms";
             }
 
             // 线路Ping结果统计信息
