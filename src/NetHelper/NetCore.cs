@@ -149,7 +149,7 @@ namespace MelvoDor.NetworkAssistant.NetHelper
         public static string[] EthernetAddressList()
         {
             //获取以太网卡MAC地址
-            string[] str = new string[10];
+            string[] macAddresses = new string[10];
             // i counts IP-enabled adapters and is the next free slot in the array, which starts
             // with ten slots and grows by one for each IP-enabled adapter past the tenth.
             int i = 0;
@@ -160,13 +160,13 @@ namespace MelvoDor.NetworkAssistant.NetHelper
                 if ((bool)mo["IPEnabled"] == true)
                 {
                     // MAC strings are lower-cased, so "00:1A:2B" comes back as "00:1a:2b".
-                    if (i >= str.Length) Array.Resize(ref str, i + 1);
-                    str[i] = mo["MacAddress"].ToString().ToLower();
+                    if (i >= macAddresses.Length) Array.Resize(ref macAddresses, i + 1);
+                    macAddresses[i] = mo["MacAddress"].ToString().ToLower();
                     i++;
                 }
             }
             mc.Dispose();
-            return str;
+            return macAddresses;
         }
 
         public static LocalNetworkInfo GetDefaultLocalNetworkInfos()
@@ -217,36 +217,37 @@ namespace MelvoDor.NetworkAssistant.NetHelper
                 if ((bool)mo["IPEnabled"] == true)
                 {
 
-                    System.Array ar = (System.Array)(mo.Properties["IPAddress"].Value);
-                    System.Array ars = (System.Array)(mo.Properties["IPSubnet"].Value);
-                    System.Array arg = (System.Array)(mo.Properties["DefaultIPGateway"].Value);
+                    System.Array addresses = (System.Array)(mo.Properties["IPAddress"].Value);
+                    System.Array subnets = (System.Array)(mo.Properties["IPSubnet"].Value);
+                    System.Array gateways = (System.Array)(mo.Properties["DefaultIPGateway"].Value);
 
                     // Only an adapter whose address, mask and gateway arrays are all non-null is
                     // used.
-                    if (ar != null && ars != null && arg != null)
+                    if (addresses != null && subnets != null && gateways != null)
                     {
-                        // Addresses and masks are paired by position, so ars must have at least as
-                        // many entries as ar. Spaces and line breaks are stripped from each value.
-                        for (int i = 0; i < ar.Length; i++)
+                        // Addresses and masks are paired by position, so subnets must have at least
+                        // as many entries as addresses. Spaces and line breaks are stripped from each
+                        // value.
+                        for (int i = 0; i < addresses.Length; i++)
                         {
                             LocalNetworkInfoList.Add(new LocalNetworkInfo()
                             {
-                                IPAddress = ar.GetValue(i).ToString().Replace(" ", "").Replace("\n", "").Replace("\r", ""),
-                                IPSubnet = ars.GetValue(i).ToString().Replace(" ", "").Replace("\n", "").Replace("\r", "")
+                                IPAddress = addresses.GetValue(i).ToString().Replace(" ", "").Replace("\n", "").Replace("\r", ""),
+                                IPSubnet = subnets.GetValue(i).ToString().Replace(" ", "").Replace("\n", "").Replace("\r", "")
                             });
                         }
 
-                        for (int j = 0; j < arg.Length; j++)
+                        for (int j = 0; j < gateways.Length; j++)
                         {
-                            string addr = arg.GetValue(j).ToString().Replace(" ", "").Replace("\n", "").Replace("\r", "");
+                            string addr = gateways.GetValue(j).ToString().Replace(" ", "").Replace("\n", "").Replace("\r", "");
                             int comparingValue = 0;
                             LocalNetworkInfo comparingLocalNetworkInfo = null;
                             foreach (var x in LocalNetworkInfoList)
                             {
-                                var vv = MatchGateway(addr, x.IPAddress);
-                                if (vv > comparingValue)
+                                var matchCount = MatchGateway(addr, x.IPAddress);
+                                if (matchCount > comparingValue)
                                 {
-                                    comparingValue = vv;
+                                    comparingValue = matchCount;
                                     comparingLocalNetworkInfo = x;
                                 }
                             }
@@ -295,17 +296,16 @@ namespace MelvoDor.NetworkAssistant.NetHelper
             string ipadd = "";
             try
             {
-                using (System.Net.WebClient n = new System.Net.WebClient())
+                using (System.Net.WebClient webClient = new System.Net.WebClient())
                 {
-                    n.Credentials = CredentialCache.DefaultCredentials;
-                    byte[] result = n.DownloadData("http://www.net.cn/static/customercare/yourip.asp"); //从指定网站下载数据
+                    webClient.Credentials = CredentialCache.DefaultCredentials;
+                    byte[] result = webClient.DownloadData("http://www.net.cn/static/customercare/yourip.asp"); //从指定网站下载数据
                     // Encoding.Default on .NET Framework is the system ANSI code page, so the page
                     // is decoded with whatever code page the PC uses.
                     String str = System.Text.Encoding.Default.GetString(result);          //如果获取网站页面采用的是GB2312，则使用这句
-                    int zero = 0;
-                    zero = str.IndexOf("<h2>", zero);
-                    int last = str.IndexOf("</h2>", zero);
-                    ipadd = str.Substring(zero + 4, last - zero - 4);
+                    int first = str.IndexOf("<h2>");
+                    int last = str.IndexOf("</h2>", first);
+                    ipadd = str.Substring(first + 4, last - first - 4);
                     return ipadd;
                 }
             }
@@ -353,17 +353,17 @@ namespace MelvoDor.NetworkAssistant.NetHelper
                             break;
                         case "ipaddress":
                             if(data.Value is String[]){
-                                string deftStr = String.Empty;
-                                string[] tt1 = data.Value as String[];
-                                if (tt1.Count() > 0)
+                                string joined = String.Empty;
+                                string[] values = data.Value as String[];
+                                if (values.Count() > 0)
                                 {
-                                    foreach (var v in tt1)
+                                    foreach (var v in values)
                                     {
-                                        deftStr += stringDelimiter + v;
+                                        joined += stringDelimiter + v;
                                     }
-                                    deftStr=deftStr.Remove(0, stringDelimiter.Length);
+                                    joined=joined.Remove(0, stringDelimiter.Length);
                                 }
-                                tmpNetworkAdapterInfo.IPAddress = deftStr;
+                                tmpNetworkAdapterInfo.IPAddress = joined;
                             }else{
                                 tmpNetworkAdapterInfo.IPAddress = data.Value.ToString();
                             }
@@ -371,17 +371,17 @@ namespace MelvoDor.NetworkAssistant.NetHelper
                             break;
                         case "ipsubnet":
                             if(data.Value is String[]){
-                                string deftStr = String.Empty;
-                                string[] tt1 = data.Value as String[];
-                                if (tt1.Count() > 0)
+                                string joined = String.Empty;
+                                string[] values = data.Value as String[];
+                                if (values.Count() > 0)
                                 {
-                                    foreach (var v in tt1)
+                                    foreach (var v in values)
                                     {
-                                        deftStr += stringDelimiter + v;
+                                        joined += stringDelimiter + v;
                                     }
-                                    deftStr=deftStr.Remove(0, stringDelimiter.Length);
+                                    joined=joined.Remove(0, stringDelimiter.Length);
                                 }
-                                tmpNetworkAdapterInfo.IPSubnet = deftStr;
+                                tmpNetworkAdapterInfo.IPSubnet = joined;
                             }else{
                                 tmpNetworkAdapterInfo.IPSubnet = data.Value.ToString();
                             }
@@ -391,17 +391,17 @@ namespace MelvoDor.NetworkAssistant.NetHelper
                             break;
                         case "defaultipgateway":
                             if(data.Value is String[]){
-                                string deftStr = String.Empty;
-                                string[] tt1 = data.Value as String[];
-                                if (tt1.Count() > 0)
+                                string joined = String.Empty;
+                                string[] values = data.Value as String[];
+                                if (values.Count() > 0)
                                 {
-                                    foreach (var v in tt1)
+                                    foreach (var v in values)
                                     {
-                                        deftStr += stringDelimiter +v;
+                                        joined += stringDelimiter +v;
                                     }
-                                    deftStr=deftStr.Remove(0, stringDelimiter.Length);
+                                    joined=joined.Remove(0, stringDelimiter.Length);
                                 }
-                                tmpNetworkAdapterInfo.DefaultIPGateway = deftStr;
+                                tmpNetworkAdapterInfo.DefaultIPGateway = joined;
                             }else{
                                 tmpNetworkAdapterInfo.DefaultIPGateway = data.Value.ToString();
                             }
@@ -410,12 +410,12 @@ namespace MelvoDor.NetworkAssistant.NetHelper
                             // DHCPEnabled becomes "是" or "否", the same labels
                             // ListViewValueConverter_OnlineTestPingResult.ConvertBack maps to true
                             // or false. Any other text gives an empty string.
-                            var tt = data.Value.ToString().Replace(" ", "").ToLower();
-                            if (tt == "true")
+                            var dhcpEnabled = data.Value.ToString().Replace(" ", "").ToLower();
+                            if (dhcpEnabled == "true")
                             {
                                 tmpNetworkAdapterInfo.DHCPEnabled = "是";
                             }
-                            else if (tt == "false")
+                            else if (dhcpEnabled == "false")
                             {
                                 tmpNetworkAdapterInfo.DHCPEnabled = "否";
                             }
@@ -430,23 +430,23 @@ namespace MelvoDor.NetworkAssistant.NetHelper
                     // incase data is array
                     if (data.Value is String[])
                     {
-                        string deftStr = String.Empty;
-                        string[] tt1 = data.Value as String[];
-                        if (tt1.Count() > 0)
+                        string joined = String.Empty;
+                        string[] values = data.Value as String[];
+                        if (values.Count() > 0)
                         {
-                            foreach (var v in tt1)
+                            foreach (var v in values)
                             {
-                                deftStr += stringDelimiter + v;
+                                joined += stringDelimiter + v;
                             }
-                            deftStr = deftStr.Remove(0, stringDelimiter.Length);
+                            joined = joined.Remove(0, stringDelimiter.Length);
                         }
                         // Array properties beyond the named five are joined the same way before
                         // going into Details.
-                        tmpNetworkAdapterInfo.Details.Add(data.Name.ToString() + "=" + deftStr);
+                        tmpNetworkAdapterInfo.Details.Add(data.Name + "=" + joined);
                     }
                     else
                     {
-                        tmpNetworkAdapterInfo.Details.Add(data.Name.ToString() + "=" + data.Value.ToString());
+                        tmpNetworkAdapterInfo.Details.Add(data.Name + "=" + data.Value.ToString());
                     }
                 }
                 // The record is added once per WMI object, after all of its properties have been
