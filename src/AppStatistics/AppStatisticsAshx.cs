@@ -15,16 +15,16 @@ namespace MelvoDor.NetworkAssistant.AppStatistics
         {
             try
             {
-                string GetUrlStr = AppPath.GetPathConfig();
+                string configPath = AppPath.GetPathConfig();
 
-                if (System.IO.File.Exists(GetUrlStr))
+                if (System.IO.File.Exists(configPath))
                 {
-                    string[] urlstr = System.IO.File.ReadAllLines(GetUrlStr);
-                    if (urlstr.Length > 0)
+                    string[] configLines = System.IO.File.ReadAllLines(configPath);
+                    if (configLines.Length > 0)
                     {
                         try
                         {
-                            AppClientToken = Guid.Parse(urlstr[0]);
+                            AppClientToken = Guid.Parse(configLines[0]);
                             if (AppClientToken == default(Guid))
                             {
                                 AppClientToken = Guid.NewGuid();
@@ -45,12 +45,12 @@ namespace MelvoDor.NetworkAssistant.AppStatistics
                     AppClientToken = Guid.NewGuid();
                 }
 
-                if (System.IO.File.Exists(GetUrlStr) == true)
+                if (System.IO.File.Exists(configPath) == true)
                 {
-                    System.IO.File.Delete(GetUrlStr);
+                    System.IO.File.Delete(configPath);
                 }
 
-                System.IO.File.WriteAllText(GetUrlStr, AppClientToken.ToString());
+                System.IO.File.WriteAllText(configPath, AppClientToken.ToString());
             }
             catch (Exception ex)
             {
