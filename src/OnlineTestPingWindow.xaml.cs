@@ -48,9 +48,9 @@ namespace MelvoDor.NetworkAssistant
 
             SetControlView();
             Lv_Data.ItemsSource = m_OnlineTestPingResultList;
-            foreach (OnlineTestPingResult dw in m_OnlineTestPingResultList)
+            foreach (OnlineTestPingResult result in m_OnlineTestPingResultList)
             {
-                dw.PingStatus = OnlineTestPingResult_PingStatus.None;
+                result.PingStatus = OnlineTestPingResult_PingStatus.None;
             }
             SetDataToUI();
 
