@@ -254,9 +254,6 @@ namespace MelvoDor.NetworkAssistant
                     // 跨线程操作
                     this.Dispatcher.Invoke(new Action(() =>
                     {
-                        // 路由线路PingIP信息
-                        object txt_ip = this.FindName("tbx_TargetIP_" + tr.TraceRouteIndex.ToString());
-
                         // 路由线路PingECHO
                         object tex_result = this.FindName("tbx_Result_" + tr.TraceRouteIndex.ToString());
                         if (tex_result != null)
